@@ -1,0 +1,7 @@
+namespace HyperCasual
+{
+    public class SettingManager : SettingsObject<SettingManager>
+    {
+        public bool EnableKillCameraResult;
+    }
+}
