@@ -52,7 +52,6 @@ static void Show(string step)
 {
     Console.WriteLine($"== {step} ==");
     foreach (var line in PlayerLoop.Screen()) Console.WriteLine(line);
-    Console.WriteLine($"banner {AdSdk.BannerShowing}, native ad {AdSdk.NativeShowing}; life {PlayerPrefs.GetInt("Life")}, " +
-        $"player's lives {Scene.Player.LifeCount}, exp {ScoreManager.Instance.Exp}");
+    Console.WriteLine($"life {PlayerPrefs.GetInt("Life")}, player's lives {Scene.Player.LifeCount}, exp {ScoreManager.Instance.Exp}");
     Console.WriteLine();
 }

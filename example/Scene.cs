@@ -15,13 +15,9 @@ public static class Scene
     public static RouletteUI.RewardData[] Rewards;
     public static Button RouletteButton, ContinueButton, NoAdsContinueButton, SpinButton;
 
-    private static bool loaded;
-
     // The player loop's start-up, the scene, then the first frame, where every script starts.
     public static void Load()
     {
-        if (loaded) return;
-        loaded = true;
         PlayerLoop.Initialize();
 
         var managers = Make("Managers", null);
@@ -77,7 +73,7 @@ public static class Scene
             "orderListBase", orderList, "orderItemPrefab", row,
             "OrderHeaderBase", Add<Image>("HeaderBase", top.transform), "OrderHeaderText", Add<Image>("HeaderText", top.transform),
             "ExpText", expText, "KillCount", Add<Text>("Kills", under2), "PlayerKillerName", Add<Text>("Killer", under2),
-            "HeaderImageTop3", Blank("header_top3"),
+            "HeaderImageTop3", Blank("header_top3"), "HeaderImageUnder4", Blank("header_under4"),
             "OrderHeaderSprite", new[] { Blank("header_first"), new Sprite { name = "header_placed", size = new Vector2(200, 90) } },
             "ExpStarPrefab", star, "RewardRouletteButton", RouletteButton, "ContinueButton", ContinueButton,
             "NoAdsContinueButton", NoAdsContinueButton, "SuccessHeaderObj", Picture("Success", result, "success").gameObject,

@@ -378,7 +378,7 @@ public class ResultUI : MonoBehaviour
             OrderHeaderText.GetComponent<Image>().SetNativeSize();
             OrderHeaderText.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -50);
         }
-        OrderHeaderBase.sprite = myOrder < 4 ? HeaderImageTop3 : HeaderImageTop3;
+        OrderHeaderBase.sprite = myOrder < 4 ? HeaderImageTop3 : HeaderImageUnder4;
     }
 
     private void backToTitle()

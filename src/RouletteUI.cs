@@ -63,6 +63,7 @@ public class RouletteUI : MonoBehaviour
     private Coroutine buttonAnimationCoroutine;
 
     private bool xuan;
+    private bool spinning;
     private Vector2 init;
 
 
@@ -141,6 +142,8 @@ public class RouletteUI : MonoBehaviour
 
     private void StartSpinRoulette()
     {
+        if (spinning) return;
+        spinning = true;
         if(buttonAnimationCoroutine != null)
         {
             StopCoroutine(buttonAnimationCoroutine);
@@ -267,6 +270,7 @@ public class RouletteUI : MonoBehaviour
 		if(gameObject.activeSelf == true && xuan == false)
 		{
             xuan = true;
+            spinning = false;
             StartSpinButton.gameObject.SetActive(true);
             StartSpinButton.gameObject.GetComponent<RectTransform>().anchoredPosition = init;
 

@@ -50,10 +50,7 @@ namespace UnityEngine
             return (T)map[original];
         }
 
-        public static void Destroy(Object obj)
-        {
-            if (obj is GameObject gameObject) PlayerLoop.objects.RemoveAll(gameObject.Tree().ToList().Contains);
-        }
+        public static void Destroy(Object obj) => PlayerLoop.objects.RemoveAll(((GameObject)obj).Tree().ToList().Contains);
 
         public static T FindObjectOfType<T>() where T : Object =>
             PlayerLoop.objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null);

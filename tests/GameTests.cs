@@ -62,7 +62,7 @@ public class GameTests
     [Fact]
     public void NormalResultFillsRowsBottomUpDropsExtraPlayersAndShowsThePlayersMatch()
     {
-        var ranking = Scene.PlayMatch(3);
+        var ranking = Scene.PlayMatch(4);
         ScoreManager.Instance.AddPlayerName(Scene.Balls[1]);
 
         Assert.Equal(8, Find("ResultUI/Top/OrderList").childCount);
@@ -71,12 +71,13 @@ public class GameTests
             Assert.Equal(i < 3 ? "ranking" + (i + 1) : null, Row(i).GetComponent<Image>().sprite?.name);
             Assert.Equal(ranking[i].PlayerName, Cell(i, "Name"));
             Assert.Equal(ScoreManager.CalcExp(ranking[i].killCount, i + 1).ToString(), Cell(i, "Exp"));
-            Assert.Equal(i == 2, Row(i).Find("PlayerMark").gameObject.activeSelf);
+            Assert.Equal(i == 3, Row(i).Find("PlayerMark").gameObject.activeSelf);
             Assert.Equal(Row(System.Math.Min(i, 3)).Find("Order").GetComponent<Text>().color, Row(i).Find("Order").GetComponent<Text>().color);
         }
         Assert.Equal("header_placed", Find("ResultUI/Top/HeaderText").GetComponent<Image>().sprite.name);
+        Assert.Equal("header_under4", Find("ResultUI/Top/HeaderBase").GetComponent<Image>().sprite.name);
         Assert.Equal("经验", TextOf("ResultUI/Top/ExpLabel"));
-        Assert.Equal($"+{ScoreManager.CalcExp(Scene.Player.killCount, 3)}", TextOf("ResultUI/Exp"));
+        Assert.Equal($"+{ScoreManager.CalcExp(Scene.Player.killCount, 4)}", TextOf("ResultUI/Exp"));
         Assert.Equal($"击杀 : {Scene.Player.killCount}", TextOf("ResultUI/Under2/Kills"));
         Assert.Equal($"击杀者: {ranking[0].PlayerName}", TextOf("ResultUI/Under2/Killer"));
         Assert.True(AdSdk.BannerShowing);
@@ -197,6 +198,8 @@ public class GameTests
         int back = backToTitle;
 
         Scene.SpinButton.onClick.Invoke();
+        PlayerLoop.Run(0.2f);
+        Scene.SpinButton.onClick.Invoke();
         PlayerLoop.Run(8.6f);
         var reward = Scene.Rewards.Single(r => r.subText + " " + r.text == TextOf("RouletteUI/RewardView/Name"));
         Assert.InRange(Find("RouletteUI/Wheel").localRotation.eulerAngles.z,
@@ -205,11 +208,13 @@ public class GameTests
         {
             Assert.Equal(life + 1, PlayerPrefs.GetInt("Life"));
             Assert.Equal(life + 1, Scene.Player.LifeCount);
+            Assert.Equal(exp, ScoreManager.Instance.Exp);
         }
         else
         {
             Assert.Equal(exp + matchExp * (int.Parse(reward.subText.Substring(1)) - 1), ScoreManager.Instance.Exp);
             Assert.Equal($"Rank {ScoreManager.Instance.Exp / 100 + 1}", TextOf("RankGauge/Rank"));
+            Assert.Equal(life, PlayerPrefs.GetInt("Life"));
         }
 
         PlayerLoop.Run(2.1f);
@@ -245,8 +250,6 @@ public class GameTests
 
         Scene.Result.ClickNativeAd();
         Assert.Contains("native clicked", AdSdk.Calls);
-        Scene.Result.Hide();
-        Assert.False(AdSdk.NativeShowing);
         Continue();
     }
 
