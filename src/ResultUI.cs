@@ -153,7 +153,6 @@ public class ResultUI : MonoBehaviour
             {
                 //アプリなびの時.
                 socreExp.text = "击杀";
-                bool killCam = isKillCamMode;
                 UIforTop.SetActive(true);
                 UIforUnder2.SetActive(false);
             }
@@ -204,8 +203,8 @@ public class ResultUI : MonoBehaviour
                 //標準muu画面.
                 for (int i = GameRuleController.Instance.PlayerNum - 1; i >= 0; i--)
                 {
-                    SetComfirmedOrderData(transform.parent.transform.Find("IngameUI").GetComponent<InGameUI>().playerRank[i]);                    
-                    if (transform.parent.transform.Find("IngameUI").GetComponent<InGameUI>().playerRank[i].PlayerName == player.PlayerName)
+                    SetComfirmedOrderData(transform.parent.Find("IngameUI").GetComponent<InGameUI>().playerRank[i]);                    
+                    if (transform.parent.Find("IngameUI").GetComponent<InGameUI>().playerRank[i].PlayerName == player.PlayerName)
                     {
                         // confirmedTopOrder now points at the row just filled for this entry.
                         playersElement = orders[confirmedTopOrder];
@@ -242,9 +241,9 @@ public class ResultUI : MonoBehaviour
             //標準muu画面の場合 文字を戻す.
             if (ClickObject.type != ClickObject.Type.Normal)
             {
-                for (int i = 0; i < transform.parent.transform.Find("IngameUI").GetComponent<InGameUI>().playerRank.Count; i++)
+                for (int i = 0; i < transform.parent.Find("IngameUI").GetComponent<InGameUI>().playerRank.Count; i++)
                 {
-                    transform.parent.transform.Find("IngameUI").GetComponent<InGameUI>().playerRank[i].gameObject.transform.localScale = Vector3.one;
+                    transform.parent.Find("IngameUI").GetComponent<InGameUI>().playerRank[i].gameObject.transform.localScale = Vector3.one;
                 }
             }
         });
@@ -352,7 +351,6 @@ public class ResultUI : MonoBehaviour
         }
         else
         {
-            int plus = ScoreManager.CalcExp(player.killCount, (confirmedTopOrder + 1));
             // In the other layout the row shows the total kill count instead of experience.
             item.SetExp(player.KillCountSum);
         }
@@ -375,7 +373,7 @@ public class ResultUI : MonoBehaviour
         else
         {
             OrderHeaderText.sprite = OrderHeaderSprite[1];
-            OrderHeaderText.GetComponent<Image>().SetNativeSize();
+            OrderHeaderText.SetNativeSize();
             OrderHeaderText.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -50);
         }
         OrderHeaderBase.sprite = myOrder < 4 ? HeaderImageTop3 : HeaderImageUnder4;
@@ -411,10 +409,9 @@ public class ResultUI : MonoBehaviour
 
     private IEnumerator AddExternalStar(int count, Vector3 start, Vector3 goal)
     {
-        int starNum = count;
-        while (starNum > 0)
+        while (count > 0)
         {
-            starNum--;
+            count--;
             var star = Instantiate(ExpStarPrefab, transform);
             star.gameObject.SetActive(true);
 

@@ -174,7 +174,7 @@ public class RouletteUI : MonoBehaviour
         float startAngle = (reward.accumulationProb) * 360;
         float axisAngle = (reward.probability) * 360;
 
-        int cyclesNum = UnityEngine.Random.Range(12, 18);
+        int cyclesNum = Random.Range(12, 18);
         // 12 to 17 full turns plus a point between 10% and 90% across the chosen wedge, keeping
         // the needle off its borders.
         float goalAngle = (cyclesNum) * 360 + Mathf.Lerp(startAngle, startAngle + axisAngle, Random.value * 0.8f + 0.1f);
