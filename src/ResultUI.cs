@@ -124,7 +124,7 @@ public class ResultUI : MonoBehaviour
         gameObject.SetActive(false);
 
         // Ranks fill from the bottom up: this counter starts one past the last row and
-        // SetComfirmedOrderData decrements it before each write.
+        // SetConfirmedOrderData decrements it before each write.
         confirmedTopOrder = GameRuleController.Instance.PlayerNum;
 
 
@@ -203,7 +203,7 @@ public class ResultUI : MonoBehaviour
                 //標準muu画面.
                 for (int i = GameRuleController.Instance.PlayerNum - 1; i >= 0; i--)
                 {
-                    SetComfirmedOrderData(transform.parent.Find("IngameUI").GetComponent<InGameUI>().playerRank[i]);                    
+                    SetConfirmedOrderData(transform.parent.Find("IngameUI").GetComponent<InGameUI>().playerRank[i]);                    
                     if (transform.parent.Find("IngameUI").GetComponent<InGameUI>().playerRank[i].PlayerName == player.PlayerName)
                     {
                         // confirmedTopOrder now points at the row just filled for this entry.
@@ -256,7 +256,7 @@ public class ResultUI : MonoBehaviour
             //通常画面の場合は, 最後にリストに追加.
             if(ClickObject.type == ClickObject.Type.Normal)
             {
-                SetComfirmedOrderData(player);
+                SetConfirmedOrderData(player);
 
                 if(player.PlayerName == this.player.PlayerName)
                 {
@@ -330,7 +330,7 @@ public class ResultUI : MonoBehaviour
     }
 
     //通常手順
-    private void SetComfirmedOrderData(BallHolderController player)
+    private void SetConfirmedOrderData(BallHolderController player)
     {
 
         // Decrement first: with 8 players the first call writes row 7 (rank 8) and the eighth call
