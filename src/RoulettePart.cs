@@ -21,7 +21,7 @@ public class RoulettePart : MonoBehaviour
         // and probability 0.5 gives -90 to -270, and the label is rotated by half the span, -90.
         float from = -reward.accumulationProb * 360;
         float end = -(reward.accumulationProb + reward.probability) * 360;
-        float rev = (end - from) * 0.5f;
+        float labelAngle = (end - from) * 0.5f;
 
         // Assumes the radial fill origin matches the rotation so the wedge covers exactly its
         // share.
@@ -37,8 +37,8 @@ public class RoulettePart : MonoBehaviour
         subText.color = reward.textColor;
         icon.color = reward.textColor;
 
-        message.transform.localRotation = Quaternion.Euler(0, 0, rev);
-        subText.transform.localRotation = Quaternion.Euler(0, 0, rev);
-        icon.transform.localRotation = Quaternion.Euler(0, 0, rev);
+        message.transform.localRotation = Quaternion.Euler(0, 0, labelAngle);
+        subText.transform.localRotation = Quaternion.Euler(0, 0, labelAngle);
+        icon.transform.localRotation = Quaternion.Euler(0, 0, labelAngle);
     }
 }

@@ -62,9 +62,9 @@ public class RouletteUI : MonoBehaviour
 
     private Coroutine buttonAnimationCoroutine;
 
-    private bool xuan;
+    private bool shown;
     private bool spinning;
-    private Vector2 init;
+    private Vector2 startSpinButtonPos;
 
 
     public ClickObject cs;
@@ -72,7 +72,7 @@ public class RouletteUI : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        init = StartSpinButton.gameObject.GetComponent<RectTransform>().anchoredPosition;
+        startSpinButtonPos = StartSpinButton.gameObject.GetComponent<RectTransform>().anchoredPosition;
         Init();
     }
 
@@ -108,7 +108,7 @@ public class RouletteUI : MonoBehaviour
         {
             SingletonMonoBehaviour<StateManager>.Instance.ShiftTo(StateManager.Back);
             RewardViewBase.gameObject.SetActive(false);
-            xuan = false;
+            shown = false;
 			ResultUI.gameover = true;
 
             gameObject.SetActive(false);
@@ -165,19 +165,19 @@ public class RouletteUI : MonoBehaviour
 
     private void SpinRoulette()
     {
-        float probability = Random.value;
+        float roll = Random.value;
 
         // First wedge whose end reaches the roll; if the probabilities sum to less than the roll,
         // it falls back to the first reward.
-        var reward = rewards.FirstOrDefault( r => r.accumulationProb + r.probability >= probability) ?? rewards[0];
+        var reward = rewards.FirstOrDefault( r => r.accumulationProb + r.probability >= roll) ?? rewards[0];
 
         float startAngle = (reward.accumulationProb) * 360;
-        float axisAngle = (reward.probability) * 360;
+        float spanAngle = (reward.probability) * 360;
 
         int cyclesNum = Random.Range(12, 18);
         // 12 to 17 full turns plus a point between 10% and 90% across the chosen wedge, keeping
         // the needle off its borders.
-        float goalAngle = (cyclesNum) * 360 + Mathf.Lerp(startAngle, startAngle + axisAngle, Random.value * 0.8f + 0.1f);
+        float goalAngle = (cyclesNum) * 360 + Mathf.Lerp(startAngle, startAngle + spanAngle, Random.value * 0.8f + 0.1f);
         float angle = rouletteRotaterBase.localRotation.eulerAngles.z;
 
         // The first tween reaches 40% of the goal in 1.4 s; the second starts from the shared
@@ -246,7 +246,7 @@ public class RouletteUI : MonoBehaviour
         SingletonMonoBehaviour<StateManager>.Instance.ShiftTo(StateManager.Back);
 
         RewardViewBase.gameObject.SetActive(false);
-        xuan = false;
+        shown = false;
 		// Raised so ResultUI saves the life count again after a life reward.
 		ResultUI.gameover = true;
 
@@ -266,13 +266,13 @@ public class RouletteUI : MonoBehaviour
 
 	private void Update()
 	{
-		// xuan resets the spin button once per showing of the wheel; it is cleared on exit.
-		if(gameObject.activeSelf == true && xuan == false)
+		// Resets the spin button once per showing of the wheel; shown is cleared on exit.
+		if(gameObject.activeSelf == true && shown == false)
 		{
-            xuan = true;
+            shown = true;
             spinning = false;
             StartSpinButton.gameObject.SetActive(true);
-            StartSpinButton.gameObject.GetComponent<RectTransform>().anchoredPosition = init;
+            StartSpinButton.gameObject.GetComponent<RectTransform>().anchoredPosition = startSpinButtonPos;
 
         }
 	}
